@@ -13,12 +13,12 @@ public class LightRead : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		myLight = GetComponent<Light>();
-		BasicSerialThread.instance.Init("COM3", 115200);
+		BasicSerialThread.instance.Init("COM3", 115200, this);
 	}
 	
 
 	
 	public void ReceiveMessage(float val) {
-	 
+		myLight.intensity = val;
 	}
 }

@@ -199,6 +199,10 @@ public class MenuManager : MonoBehaviour
     public void ReturnToMainMenu()
     {
         ShipGameManager.instance._gunnerAI.ResetCannon();
+        _winMenu.SetActive(false);
+        _lossMenu.SetActive(false);
+        _pauseMenu.SetActive(false);
+        _mainMenu.SetActive(true);
     }
 
     public void PauseMenuOpened()
