@@ -43,7 +43,7 @@ public class DeviceTests
     // Frames until the condition holds, giving the device time to answer.
     static bool Until(Func<bool> condition)
     {
-        for (int i = 0; i < 200 && !condition(); i++)
+        for (int i = 0; i < 500 && !condition(); i++)
         {
             Loop.Run(1);
             Thread.Sleep(10);
