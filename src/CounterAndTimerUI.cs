@@ -14,7 +14,7 @@ public class CounterAndTimerUI : MonoBehaviour
     void Update()
     {
         _minutesText.text = ((int)ShipGameManager.instance.currentPlayTime / 60).ToString("F0");
-        _secondsText.text = (ShipGameManager.instance.currentPlayTime % 59.9f).ToString("F1");
+        _secondsText.text = (ShipGameManager.instance.currentPlayTime % 60f).ToString("F1");
         _counterCurrentText.text = ShipGameManager.instance.currentKillCount.ToString();
         _counterMaxText.text = ShipGameManager.instance.maxKillCount.ToString();
 

@@ -9,7 +9,7 @@ public class ExampleFracture : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown("space"))
+        if (Input.GetKeyDown("space") && counter < asteroids.Length)
         {
             asteroids[counter].GetComponent<Fracture>().FractureObject();
             counter = counter + 1;

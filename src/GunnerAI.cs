@@ -242,7 +242,7 @@ public class GunnerAI : MonoBehaviour
             _angleToTarget = Vector3.Angle(this.transform.forward, _targetsDirection);
         }
         else
-            transform.localRotation = Quaternion.Slerp(this.transform.localRotation, Quaternion.Euler(_ship.forward), Time.deltaTime);
+            transform.localRotation = Quaternion.Slerp(this.transform.localRotation, Quaternion.Euler(0, 0, 0), Time.deltaTime);
         if (_angleDifferenceFromShip < _visibleAngle)
         {
             this.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.LookRotation(_targetsDirection, _ship.transform.up), Time.deltaTime);
@@ -312,6 +312,7 @@ public class GunnerAI : MonoBehaviour
                 }
                 ShipGameManager.instance._indicatorManager.RemoveIndicator(_nearProximityRocks[i]);
                 _nearProximityRocks.RemoveAt(i);
+                i--;
 
             }
         }
@@ -325,6 +326,7 @@ public class GunnerAI : MonoBehaviour
             if (_angleFromShipToRock > _visionAngle)
             {
                 _visibleTargets.RemoveAt(i);
+                i--;
             }
         }
     }

@@ -63,7 +63,7 @@ public class IndicatorManager : MonoBehaviour
 
             rockIndicatorPair.Value.transform.LookAt(rockIndicatorPair.Key.transform.position);
 
-            rockIndicatorPair.Value.transform.localPosition = rockIndicatorPair.Value.transform.forward * newDistance;
+            rockIndicatorPair.Value.transform.localPosition = rockIndicatorPair.Value.transform.localRotation * Vector3.forward * newDistance;
         }
     }
 

@@ -144,9 +144,9 @@ public class MenuManager : MonoBehaviour
     {
         textBox.text += ((int)ShipGameManager.instance.currentPlayTime / 60).ToString("F0");
         textBox.text += ":";
-        if (ShipGameManager.instance.currentPlayTime % 59.9f < 10)
+        if (ShipGameManager.instance.currentPlayTime % 60f < 10)
             textBox.text += "0";
-        textBox.text += (ShipGameManager.instance.currentPlayTime % 59.9f).ToString("F1");
+        textBox.text += (ShipGameManager.instance.currentPlayTime % 60f).ToString("F1");
         textBox.text += " -- ";
         textBox.text += ((ShipGameManager.instance.currentPlayTime / ShipGameManager.instance.maxPlayTime) * 100).ToString("F1");
         textBox.text += "%\n";

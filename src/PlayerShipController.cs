@@ -43,19 +43,22 @@ public class PlayerShipController : MonoBehaviour
 
         _reorient = _playerShipActions.Player.Reorient;
         _reorient.Enable();
-        _reorient.performed += context => { Reorient(); };
+        _reorient.performed += Reorient;
 
         _retarget = _playerShipActions.Player.Retarget;
         _retarget.Enable();
-        _retarget.performed += context => { Retarget(); };
+        _retarget.performed += Retarget;
 
         _pause = _playerShipActions.Player.Pause;
         _pause.Enable();
-        _pause.performed += context => { Pause(); };
+        _pause.performed += Pause;
     }
 
     void OnDisable()
     {
+        _reorient.performed -= Reorient;
+        _retarget.performed -= Retarget;
+        _pause.performed -= Pause;
         _turning.Disable();
         _thrust.Disable();
         _reorient.Disable();
@@ -108,19 +111,19 @@ public class PlayerShipController : MonoBehaviour
 
     }
 
-    void Reorient()
+    void Reorient(InputAction.CallbackContext context)
     {
         Vector3 playerDirection = transform.position - ShipGameManager.instance._spawner._spawnPoint.position;
         transform.up = playerDirection.normalized;
         _ship.angularVelocity = Vector3.zero;
     }
 
-    void Retarget()
+    void Retarget(InputAction.CallbackContext context)
     {
         ShipGameManager.instance._gunnerAI.currentTarget = null;
     }
 
-    void Pause()
+    void Pause(InputAction.CallbackContext context)
     {
         if (!ShipGameManager.instance._isPaused)
         {

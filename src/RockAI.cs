@@ -176,23 +176,23 @@ public class RockAI : MonoBehaviour
     {
         ShipGameManager.instance.currentKillCount++;
         _rock.gameObject.SetActive(false);
-        ShipGameManager.instance._gunnerAI.currentTarget = null;
+        if (gameObject == ShipGameManager.instance._gunnerAI.currentTarget)
+            ShipGameManager.instance._gunnerAI.currentTarget = null;
         _rockTargeter.SetActive(false);
         _rockSecondary.SetActive(false);
-        _rockAudioSource.PlayOneShot(ShipGameManager.instance._spawner._explosionClips[Random.Range(0,ShipGameManager.instance._spawner._explosionClips.Length)],_explosionVolume);
+        AudioClip explosionClip = ShipGameManager.instance._spawner._explosionClips[Random.Range(0,ShipGameManager.instance._spawner._explosionClips.Length)];
+        _rockAudioSource.PlayOneShot(explosionClip,_explosionVolume);
         _rockSplosion.SetActive(true);
-        // The wait length comes from a second random pick from the clip array, drawn separately
-        // from the clip just played.
-        yield return new WaitForSeconds(ShipGameManager.instance._spawner._explosionClips[Random.Range(0,ShipGameManager.instance._spawner._explosionClips.Length)].length);
+        yield return new WaitForSeconds(explosionClip.length);
         _rockSplosion.SetActive(false);
         KillTheRock();
     }
 
     private void OnTriggerEnter(Collider other)
     {
-        // Entering or leaving a LazarBeam trigger both start the explosion; setting _wasKilled
+        // Entering or leaving a LazarBeam trigger starts the explosion once; setting _wasKilled
         // first stops RockMovement on the next physics step.
-        if (other.CompareTag("LazarBeam"))
+        if (other.CompareTag("LazarBeam") && !_wasKilled)
         {
             _wasKilled = true;
 
@@ -202,7 +202,7 @@ public class RockAI : MonoBehaviour
     }
     private void OnTriggerExit(Collider other)
     {
-        if (other.CompareTag("LazarBeam"))
+        if (other.CompareTag("LazarBeam") && !_wasKilled)
         {
             _wasKilled = true;
             Debug.Log(gameObject.name + " was killed by the player on Exit!");

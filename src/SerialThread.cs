@@ -33,7 +33,7 @@ public class SerialThread : MonoBehaviour // MonoBehaviour to manage thread crea
 
 
     bool isInitialized;
-    bool threadIsLooping;
+    volatile bool threadIsLooping;
     Thread thread;
     Queue<string> inputQueue;
     Queue<string> outputQueue;
@@ -52,9 +52,10 @@ public class SerialThread : MonoBehaviour // MonoBehaviour to manage thread crea
 
 
             CreateSerialPort();
-            if (OpenSerialPort())
+            if (!openPort || OpenSerialPort())
             {
-                StartSerialThread();
+                if (startThread)
+                    StartSerialThread();
             }
             else
             {

@@ -12,6 +12,7 @@ public class UnitySerial : MonoBehaviour
         serialPort = new SerialPort();
         serialPort.BaudRate = 9600;
         serialPort.PortName = "COM6";
+        serialPort.ReadTimeout = 10;
         try
         {
             serialPort.Open();
@@ -38,6 +39,11 @@ public class UnitySerial : MonoBehaviour
         }
 
 
+    }
+
+    private void OnDestroy()
+    {
+        OnApplicationQuit();
     }
 
     private void OnApplicationQuit()

@@ -88,8 +88,9 @@ public class DeviceTests
             device.Send("first");
             Scenes.Load("serial");
             device.Send("second");
-            GameTests.Run("frames 1");
-            Assert.Contains("portOpen\nfirst\nsecond\n", printed.ToString());
+            var frames = Task.Run(() => GameTests.Run("frames 100"));
+            Assert.True(frames.Wait(5000)); // frames go on while no line comes
+            Assert.Matches("portOpen\n(.*\n)*first\n(.*\n)*second\n", printed.ToString());
         }
         finally
         {

@@ -134,11 +134,13 @@ public class GameTests
     public void TheGunnerLasersTheRockWhichExplodesAndIsCounted()
     {
         var rock = Play();
+        rock.AddComponent<SphereCollider>().radius = 5; // a collider that stays while the rock explodes
         bool beam = false;
         for (int i = 0; i < 100 && game.currentKillCount == 0; i++) beam |= Run("frames 1") && Shown("Beam");
         Assert.True(beam);
         Assert.Equal(1, game.currentKillCount);
         Assert.True(rock.transform.GetChild(3).gameObject.activeSelf && !rock.transform.GetChild(0).gameObject.activeSelf);
+        rock.transform.position += Vector3.right * 20; // the beam leaves the rock
         Run("frames 300");
         Assert.True(rock == null && game._gunnerAI.fireCoroutine == null);
         Assert.Equal(1, game.currentKillCount);
