@@ -106,16 +106,15 @@ public class GunnerAI : MonoBehaviour
     private IEnumerator LazarLength()
     {
         RaycastHit hit;
-        Ray ray = new Ray(new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.forward);
+        Ray ray = new Ray(transform.position, transform.forward);
 
         Physics.Raycast(ray, out hit);
 
         if (hit.collider != null && hit.collider.tag == "Earth")
         {
-            float temp = hit.distance;
             _LazarBeam.transform.localScale -= new Vector3(0f, _LazarBeam.transform.localScale.y, 0f);
-            _LazarBeam.transform.localScale += new Vector3(0f, temp, 0f);
-            _LazarBeam.transform.localPosition = new Vector3(_LazarBeam.transform.localPosition.x, _LazarBeam.transform.localPosition.y, temp);
+            _LazarBeam.transform.localScale += new Vector3(0f, hit.distance, 0f);
+            _LazarBeam.transform.localPosition = new Vector3(_LazarBeam.transform.localPosition.x, _LazarBeam.transform.localPosition.y, hit.distance);
         }
         else
         {
@@ -199,18 +198,17 @@ public class GunnerAI : MonoBehaviour
                 Vector3 _shipLazarVector = _ship.forward; //Direction ship is facing
 
                 Vector3 _shipToRockVector = _visibleTargets[i].transform.position - _ship.position;
-                float num = Vector3.Angle(_shipLazarVector, _shipToRockVector);
-                _angleFromShipToRock.Add(num);
+                _angleFromShipToRock.Add(Vector3.Angle(_shipLazarVector, _shipToRockVector));
             }
 
             //Sort the list of LazarForward to where it now knows which index is the closest to its forward
-            List<float> _tempList = new List<float>();
-            _tempList.AddRange(_angleFromShipToRock);
-            _tempList.Sort();
+            List<float> _sortedAngles = new List<float>();
+            _sortedAngles.AddRange(_angleFromShipToRock);
+            _sortedAngles.Sort();
 
             //Easier way to search for the target that is closet to its forward, this will be done before it shoots.
-            int _temp = _angleFromShipToRock.IndexOf(_tempList[0]);
-            _currentTarget = _visibleTargets[_temp];
+            int _closestIndex = _angleFromShipToRock.IndexOf(_sortedAngles[0]);
+            _currentTarget = _visibleTargets[_closestIndex];
             return;
         }
         else if (_currentTarget != null && !_visibleTargets.Contains(_currentTarget))
@@ -255,17 +253,17 @@ public class GunnerAI : MonoBehaviour
 
     }
 
-    public void RemoveAsteroidFromList(GameObject n)
+    public void RemoveAsteroidFromList(GameObject asteroid)
     {
-        int num1 = _visibleTargets.IndexOf(n), num2 = _nearProximityRocks.IndexOf(n);
+        int visibleIndex = _visibleTargets.IndexOf(asteroid), nearIndex = _nearProximityRocks.IndexOf(asteroid);
 
-        if (num1 >= 0)
+        if (visibleIndex >= 0)
         {
-            _visibleTargets.RemoveAt(num1);
+            _visibleTargets.RemoveAt(visibleIndex);
         }
-        if (num2 >= 0)
+        if (nearIndex >= 0)
         {
-            _nearProximityRocks.RemoveAt(num2);
+            _nearProximityRocks.RemoveAt(nearIndex);
         }
     }
 
