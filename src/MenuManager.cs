@@ -64,9 +64,9 @@ public class MenuManager : MonoBehaviour
 
     }
 
-    public void GameStart(int num)
+    public void GameStart(int difficulty)
     {
-        switch (num)
+        switch (difficulty)
         {
             case 1:
                 ShipGameManager.instance.maxKillCount = 10;
@@ -153,7 +153,7 @@ public class MenuManager : MonoBehaviour
 
         textBox.text += ShipGameManager.instance.currentKillCount.ToString();
         textBox.text += " -- ";
-        textBox.text += ((float)ShipGameManager.instance.currentKillCount / (float)ShipGameManager.instance.maxKillCount * 100).ToString("F1");
+        textBox.text += ((float)ShipGameManager.instance.currentKillCount / ShipGameManager.instance.maxKillCount * 100).ToString("F1");
         textBox.text += "%";
 
     }
