@@ -100,9 +100,9 @@ public class BasicSerialThread : MonoBehaviour {
 		// do not parse as floats are discarded.
 		lock(inputQueueLock) {
 			while(inputQueue.Count > 0) {
-				string args = inputQueue.Dequeue();
+				string message = inputQueue.Dequeue();
 				float messageFloat;
-				if (float.TryParse(args, out messageFloat)) {
+				if (float.TryParse(message, out messageFloat)) {
 					for(int i = 0; i < observers.Count; i++) {
 						observers[i]?.SendMessage("ReceiveMessage", messageFloat);
 					}

@@ -41,14 +41,13 @@ public class CounterAndTimerUI : MonoBehaviour
         }
     }
 
-    IEnumerator FadeTo(Color NewColor, float aTime)//method to fade the altimeter text towards a colour, but only once.
+    IEnumerator FadeTo(Color targetColor, float duration)//method to fade the altimeter text towards a colour, but only once.
     {
-        Color curentColor = _altimeterText.color;
+        Color startColor = _altimeterText.color;
 
-        for (float t = 0; t < 1; t += Time.deltaTime / aTime)
+        for (float t = 0; t < 1; t += Time.deltaTime / duration)
         {
-            Color newColor = Color.Lerp(curentColor, NewColor, t);
-            _altimeterText.color = newColor;
+            _altimeterText.color = Color.Lerp(startColor, targetColor, t);
             yield return null;
         }
     }

@@ -26,7 +26,7 @@ public class ProgressBar : MonoBehaviour
         else
             progress = 0f;
 
-        float todo = progress / total;
-        progressBarFill.sizeDelta = new Vector2(todo * barSize.x, barSize.y);
+        float fraction = progress / total;
+        progressBarFill.sizeDelta = new Vector2(fraction * barSize.x, barSize.y);
     }
 }
